@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no members or behaviour of its own.
+/// </summary>
+public class MovieTex : MonoBehaviour
+{
+}

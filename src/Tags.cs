@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Tags : MonoBehaviour
+{
+    public bool collideable;
+}
