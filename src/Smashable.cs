@@ -128,7 +128,7 @@ public class Smashable : MonoBehaviour
             {
                 // Turns the punch direction toward the fragment by exactly the cone angle,
                 // clamping the push to the cone edge.
-                normal = Quaternion.AngleAxis(degrees, Vector3.Cross(normal, direction)) * direction;
+                normal = Quaternion.AngleAxis(degrees, Vector3.Cross(direction, normal)) * direction;
             }
 
             Debug.DrawLine(contactPoint, contactPoint + normal, Color.red);
