@@ -36,7 +36,17 @@ namespace UnityEngine
         static HashSet<KeyCode> held = new HashSet<KeyCode>(), heldBefore = new HashSet<KeyCode>();
 
         public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
-        public static void SetKey(KeyCode key, bool down) { if (down) held.Add(key); else held.Remove(key); }
+        public static void SetKey(KeyCode key, bool down)
+        {
+            if (down) {
+                held.Add(key);
+            }
+            else {
+                // Released between frames: the next press goes down again.
+                held.Remove(key);
+                heldBefore.Remove(key);
+            }
+        }
 
         public static void ResetInputAxes()
         {
