@@ -1,7 +1,10 @@
 using System;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // The engine stand-in is one static world, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,6 +17,7 @@ static class Play
         Program.AddScenes();
     }
 
+    // Builds the scene; its first frame runs with the next step.
     public static void Load(string scene)
     {
         Time.timeScale = 1;
@@ -31,5 +35,56 @@ static class Play
     public static void Frames(int count)
     {
         for (int i = 0; i < count; i++) Application.Step();
+    }
+
+    public static void Press(params KeyCode[] keys)
+    {
+        foreach (var key in keys) Input.SetKey(key, true);
+        Application.Step();
+        foreach (var key in keys) Input.SetKey(key, false);
+    }
+
+    public static void Hold(string axis, float value, int frames)
+    {
+        Input.SetAxis(axis, value);
+        Frames(frames);
+        Input.SetAxis(axis, 0);
+    }
+
+    public static T Find<T>(string name) where T : Component
+    {
+        return Object.FindObjectsOfType<T>().First(c => c.name == name);
+    }
+
+    public static bool Shown(string name)
+    {
+        return Object.FindObjectsOfType<Renderer>().Any(r => r.name == name && r.enabled);
+    }
+
+    public static StringWriter Log()
+    {
+        var log = new StringWriter();
+        Console.SetOut(log);
+        return log;
+    }
+
+    // In Level1: walks up to the first monument and punches it.
+    public static Smashable BreakFirstMonument()
+    {
+        Hold("Vertical", 1, 11);
+        Press(KeyCode.Mouse0);
+        return Find<Smashable>("Monument");
+    }
+
+    // In Level1: stands beside the monument placed smashed and looks down at its stones.
+    public static Smashable AimAtBrokenMonument()
+    {
+        Frames(1);
+        Object.FindObjectOfType<PlayerController>().transform.position = new Vector3(1.6f, 1, 1);
+        Input.SetAxis("Mouse X", 18);
+        Hold("Mouse Y", -9, 1);
+        Input.SetAxis("Mouse X", 0);
+        Frames(120);
+        return Find<Smashable>("BrokenMonument");
     }
 }
