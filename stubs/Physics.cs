@@ -106,7 +106,9 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Length; j++) {
                     var a = colliders[i];
                     var b = colliders[j];
-                    if (a.gameObject == b.gameObject || !Overlap(a, b) || !now.Add((a, b)) || touching.Contains((a, b))) continue;
+                    if (a.gameObject == b.gameObject || !Overlap(a, b)) continue;
+                    now.Add((a, b));
+                    if (touching.Contains((a, b))) continue;
                     if (a.isTrigger || b.isTrigger) {
                         Engine.SendToScripts(a.gameObject, "OnTriggerEnter", b);
                         Engine.SendToScripts(b.gameObject, "OnTriggerEnter", a);

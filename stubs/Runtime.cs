@@ -52,6 +52,7 @@ namespace UnityEngine
         {
             axes.Clear();
             held.Clear();
+            heldBefore.Clear();
         }
 
         internal static void EndFrame() { heldBefore = new HashSet<KeyCode>(held); }
