@@ -19,7 +19,8 @@ public static class Program
         ["Start"] = () => Object.FindObjectOfType<MainMenuUI>().OnClickedStart("Level1"),
         ["Resume"] = () => Object.FindObjectOfType<UI>().OnResumeClicked(),
         ["Quit"] = () => {
-            if (Object.FindObjectOfType<MainMenuUI>()) Object.FindObjectOfType<MainMenuUI>().OnClickedQuit();
+            var menu = Object.FindObjectOfType<MainMenuUI>();
+            if (menu) menu.OnClickedQuit();
             else Object.FindObjectOfType<UI>().OnQuitClicked();
         },
     };

@@ -12,6 +12,8 @@ using Object = UnityEngine.Object;
 // Loads the example's scenes, or a test's own, and runs frames on them as the host does.
 static class Play
 {
+    static readonly TextWriter console = Console.Out;
+
     static Play()
     {
         Program.AddScenes();
@@ -22,6 +24,7 @@ static class Play
     {
         Time.timeScale = 1;
         Input.ResetInputAxes();
+        Console.SetOut(console);
         SceneManager.LoadScene(scene);
         Application.Step();
     }
