@@ -79,9 +79,11 @@ static class Play
         return Find<Smashable>("Monument");
     }
 
-    // In Level1: stands beside the monument placed smashed and looks down at its stones.
+    // In Level1: stands beside the monument placed smashed and looks down at its stones. The enemy
+    // is taken out: Time.time runs on across loads, so it wanders at once and may walk into view.
     public static Smashable AimAtBrokenMonument()
     {
+        Object.FindObjectOfType<Enemy>().gameObject.SetActive(false);
         Frames(1);
         Object.FindObjectOfType<PlayerController>().transform.position = new Vector3(1.6f, 1, 1);
         Input.SetAxis("Mouse X", 18);
