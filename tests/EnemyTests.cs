@@ -27,6 +27,8 @@ public class EnemyTests
         Play.Load("Level1");
         var enemy = Object.FindObjectOfType<Enemy>();
         enemy.secondsPerWander = float.MaxValue;
+        // A unit lower, so that its sight line meets the player's box instead of grazing its top.
+        enemy.transform.position = new Vector3(6, 0, 8);
         var player = Object.FindObjectOfType<PlayerController>().transform;
         Play.Frames(30);
         Assert.Equal(8, enemy.transform.position.z);
@@ -39,7 +41,7 @@ public class EnemyTests
         Play.Frames(30);
         Assert.Equal(8, enemy.transform.position.z);
 
-        Object.Destroy(wall);
+        wall.transform.position = new Vector3(6, 2, 15);
         Play.Frames(30);
         Assert.True(enemy.transform.position.z > 9);
         player.position = new Vector3(6, 1, 40);
