@@ -158,8 +158,8 @@ public class Smashable : MonoBehaviour
             var rigidbody = gameObject.GetComponent<Rigidbody>();
 
             // Height within the object mapped to 0..1: a fragment halfway up gets the midpoint of
-            // bottom and top force. Equal min and max heights divide by zero.
-            var power = Mathf.Lerp(bottomForce, topForce, (fragment.transform.position.y - minBounds.y) / (maxBounds.y - minBounds.y));
+            // bottom and top force. Equal min and max heights give the bottom force.
+            var power = Mathf.Lerp(bottomForce, topForce, Mathf.InverseLerp(minBounds.y, maxBounds.y, fragment.transform.position.y));
             if (!scaleWithObject)
             {
                 // Unscaled: force grows per world unit of height, so bottom 2, top 4 and a

@@ -110,6 +110,7 @@ namespace UnityEngine
         public static float Max(float a, float b) { return MathF.Max(a, b); }
         public static float Clamp(float value, float min, float max) { return MathF.Max(min, MathF.Min(max, value)); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp(t, 0, 1); }
+        public static float InverseLerp(float a, float b, float value) { return a == b ? 0 : Clamp((value - a) / (b - a), 0, 1); }
     }
 
     public static class Random

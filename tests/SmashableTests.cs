@@ -52,6 +52,13 @@ public class SmashableTests
         Play.Load("Level2");
         monument = Play.BreakFirstMonument();
         Assert.True(Velocity(monument, 3).magnitude > Velocity(monument, 1).magnitude + 3);
+
+        // With one height only, every fragment gets the bottom force.
+        Play.Build(() => monument = Monument(new Vector3(0, 1, 2)));
+        Play.Frames(1);
+        monument.LerpSmash(new Vector3(0, 1, 0), Vector3.forward, 4, 2, true);
+        Play.Frames(1);
+        Assert.Equal(2, Velocity(monument, 0).z, 3);
     }
 
     [Fact]
