@@ -130,7 +130,7 @@ public class PlayerController : MonoBehaviour
                 // Resets the grounded time so a second press in the same window cannot jump again.
                 lastGroundedTime = -1f;
                 audioSrc.pitch = .5f;
-                animator.SetTrigger("isJumping");
+                if (animator) animator.SetTrigger("isJumping");
             }
         }
 
@@ -160,13 +160,11 @@ public class PlayerController : MonoBehaviour
         }
         if (animator) {
             animator.SetFloat("moveSpeed", horizontalVelocity.magnitude);
+            animator.SetBool("isInAir", !controller.isGrounded);
         }
-        // This call and the fidget trigger run even when the animator field is null, unlike the
-        // guarded moveSpeed update.
-        animator.SetBool("isInAir", !controller.isGrounded);
 
         // Fidgeting
-        if (Time.time - timeLastMoved > fidgetTime) {
+        if (animator && Time.time - timeLastMoved > fidgetTime) {
             animator.SetTrigger("isFidgeting");
             timeLastMoved = Time.time;
         }

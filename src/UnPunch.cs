@@ -125,7 +125,7 @@ public class UnPunch : MonoBehaviour
                 GameManager.singleton.lastSmashedObjects.Clear();
 
                 lastRewindTime = Time.time;
-                player.animator.SetTrigger("isRewinding");
+                if (player.animator) player.animator.SetTrigger("isRewinding");
                 Debug.Log("Repairing last smashed!");
             }
             else if (highlightedSmashable != null && 
@@ -134,7 +134,7 @@ public class UnPunch : MonoBehaviour
                 // punching 
                 if (highlightedSmashable.isSmashed == false)
                 {
-                    player.animator.SetTrigger("isPunching");
+                    if (player.animator) player.animator.SetTrigger("isPunching");
                     Debug.Log("Punching target!");
 
                     switch (punchType)
@@ -156,13 +156,13 @@ public class UnPunch : MonoBehaviour
                     Debug.Log("Repairing target!");
                     highlightedSmashable.Rewind(rewindSpeed);
                     lastRewindTime = Time.time;
-                    player.animator.SetTrigger("isRewinding");
+                    if (player.animator) player.animator.SetTrigger("isRewinding");
                 }
             }
             else if (highlightedSmashable == null && Input.GetMouseButtonDown(0)) {
                 // empty punch
                 Debug.Log("Empty punch");
-                player.animator.SetTrigger("isPunching");
+                if (player.animator) player.animator.SetTrigger("isPunching");
 
             }
         }

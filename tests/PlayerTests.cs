@@ -55,6 +55,22 @@ public class PlayerTests
     }
 
     [Fact]
+    public void APlayerWithoutAnAnimatorStillWalksPunchesRewindsAndJumps()
+    {
+        Play.Load("Level1");
+        Play.Frames(1);
+        Object.FindObjectOfType<PlayerController>().animator = null;
+        var log = Play.Log();
+        var monument = Play.BreakFirstMonument();
+        Assert.True(monument.isSmashed);
+        Play.Press(KeyCode.Mouse0);
+        Assert.False(monument.isSmashed);
+        Play.Press(KeyCode.Space);
+        Assert.True(Player().position.y > 1);
+        Assert.DoesNotContain("Exception", log.ToString());
+    }
+
+    [Fact]
     public void TheFollowCameraOrbitsWithTheMouseIsPulledInBeforeGeometryAndFreesTheCursorWhilePaused()
     {
         Play.Load("Level1");
