@@ -31,7 +31,7 @@ public class CameraController : MonoBehaviour
         // Mouse input rotates the stored offset itself, so the turn builds up across frames
         // instead of resetting.
         offset = Quaternion.AngleAxis(Input.GetAxis("Mouse X") * turnSpeed, Vector3.up) * offset; 
-        offset = Quaternion.AngleAxis(Input.GetAxis("Mouse Y") * turnSpeed, Vector3.right) * offset;
+        offset = Quaternion.AngleAxis(Input.GetAxis("Mouse Y") * turnSpeed, Vector3.Cross(offset, Vector3.up)) * offset;
 
         if (camPos == camPosition.overShoulder)
         {

@@ -106,6 +106,11 @@ public class PlayerTests
             var offset = Quaternion.AngleAxis(45, Vector3.up) * new Vector3(0, 2, -6);
             Assert.Equal(0, Vector3.Distance(target + offset, camera.transform.position), 3);
             Assert.Equal(1, Vector3.Dot(camera.transform.forward, -offset.normalized), 3);
+            // Mouse Y pitches about the camera's own right, keeping its heading.
+            Play.Hold("Mouse Y", 2.5f, 1);
+            var pitched = camera.transform.position - target;
+            Assert.Equal(pitched.x, pitched.z, 3);
+            Assert.True(pitched.y > 2.5f);
         }
     }
 
