@@ -63,7 +63,7 @@ public class PlayerFollow : MonoBehaviour
 
         // Order is important! SmoothDamp must come last
         transform.localRotation = Quaternion.Euler(verAngle, horAngle, 0);
-        transform.position = Vector3.SmoothDamp(transform.position, player.transform.position + initialPlayerOffset, ref smoothVelocity, smoothFactor);
+        transform.position = Vector3.SmoothDamp(transform.position, player.position + initialPlayerOffset, ref smoothVelocity, smoothFactor);
 
         if(lookAtPlayer)
         {

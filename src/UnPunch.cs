@@ -56,7 +56,7 @@ public class UnPunch : MonoBehaviour
             return;
 
         // Everything except the Player layer, so the rays never hit the player's own colliders.
-        var layerMask = ~LayerMask.GetMask(new string[] { "Player" });
+        var layerMask = ~LayerMask.GetMask("Player");
 
         Vector3 previewTargetPoint = Vector3.zero;
         Vector3 previewTargetDirection = Vector3.zero;
@@ -100,10 +100,10 @@ public class UnPunch : MonoBehaviour
         float maxHitObjectDistance = 9999f;
         foreach (var hitInfo in Physics.RaycastAll(cameraTransform.position, cameraTransform.forward, 100f, layerMask, QueryTriggerInteraction.Ignore))
         {
-            if (Vector3.Distance(cameraTransform.transform.position, hitInfo.point) < maxHitObjectDistance)
+            if (Vector3.Distance(cameraTransform.position, hitInfo.point) < maxHitObjectDistance)
             {
                 minHitObjectPoint = hitInfo.point;
-                maxHitObjectDistance = Vector3.Distance(cameraTransform.transform.position, hitInfo.point);
+                maxHitObjectDistance = Vector3.Distance(cameraTransform.position, hitInfo.point);
             }
         }
         Debug.DrawLine(cameraTransform.position, minHitObjectPoint, Color.green);
