@@ -75,8 +75,8 @@ public class UnPunch : MonoBehaviour
             {
                 // Camera position lifted to the punch height, so the punch direction comes from
                 // the fist height along the view line.
-                var worldNormal = new Vector3(cameraTransform.position.x, punchSourcePosition.position.y, cameraTransform.position.z);
-                previewTargetDirection = centerCastHit.point - worldNormal;
+                var punchOrigin = new Vector3(cameraTransform.position.x, punchSourcePosition.position.y, cameraTransform.position.z);
+                previewTargetDirection = centerCastHit.point - punchOrigin;
                 previewTargetPoint = centerCastHit.point;
 
                 // While a smash is waiting to be undone, no preview shows, since the next click
@@ -97,13 +97,13 @@ public class UnPunch : MonoBehaviour
 
         Vector3 minHitObjectPoint = Vector3.zero;
         // Tracks the nearest hit along the ray; it only feeds the debug line below.
-        float maxHitObjectDistance = 9999f;
+        float minHitObjectDistance = 9999f;
         foreach (var hitInfo in Physics.RaycastAll(cameraTransform.position, cameraTransform.forward, 100f, layerMask, QueryTriggerInteraction.Ignore))
         {
-            if (Vector3.Distance(cameraTransform.position, hitInfo.point) < maxHitObjectDistance)
+            if (Vector3.Distance(cameraTransform.position, hitInfo.point) < minHitObjectDistance)
             {
                 minHitObjectPoint = hitInfo.point;
-                maxHitObjectDistance = Vector3.Distance(cameraTransform.position, hitInfo.point);
+                minHitObjectDistance = Vector3.Distance(cameraTransform.position, hitInfo.point);
             }
         }
         Debug.DrawLine(cameraTransform.position, minHitObjectPoint, Color.green);
