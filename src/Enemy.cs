@@ -52,7 +52,7 @@ public class Enemy : MonoBehaviour
             bool isLineOfSightBlocked = false;
             // Casts from one unit above the enemy; any non-player collider hit first counts as
             // blocking sight, and missing everything counts as clear.
-            if (Physics.Raycast(transform.position + Vector3.up, player.transform.position - transform.position, out hit, playerDetectionRange, -1, QueryTriggerInteraction.Ignore)) {
+            if (Physics.Raycast(transform.position + Vector3.up, player.transform.position - transform.position, out hit, playerDetectionRange, Physics.AllLayers, QueryTriggerInteraction.Ignore)) {
                 var otherPlayer = hit.collider.GetComponentInParent<PlayerController>();
                 if (otherPlayer == null) {
                     isLineOfSightBlocked = true;

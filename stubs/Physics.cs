@@ -80,6 +80,7 @@ namespace UnityEngine
 
     public static class Physics
     {
+        public const int AllLayers = -1;
         public static bool autoSimulation = true;
         static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
