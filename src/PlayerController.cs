@@ -82,7 +82,7 @@ public class PlayerController : MonoBehaviour
             // Recently took off
             if (isAirborn == false)
             {
-                isAirborn = !isAirborn;
+                isAirborn = true;
             }
         }
         else
