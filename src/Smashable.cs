@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// A breakable object whose direct children are the fragments; each child gets a RecordedFragment
-/// in Awake and must already have a Rigidbody, since every smash method fetches one without a null
-/// check.
+/// in Awake, which adds the Rigidbody that every smash method fetches, so a child must not carry
+/// one already.
 /// </summary>
 public class Smashable : MonoBehaviour
 {
